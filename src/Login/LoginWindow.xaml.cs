@@ -89,7 +89,7 @@ namespace PeldeTor.Login
 
         public void CantUseApp()
         {
-            RegistryTools.SaveSetting(Globals.APP_NAME, "IRAN", "Yes");
+            RegistryTools.SaveSetting(Globals.APP_NAME, "IRAN", "YES");
             Close();
         }
 
