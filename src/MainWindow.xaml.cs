@@ -249,7 +249,7 @@ namespace PeldeTor
 
                 // Credentials are saved only after a connection has been seen.
                 RegistryTools.SaveSetting(Globals.APP_NAME, "Username", Globals.userName);
-                RegistryTools.SaveSetting(Globals.APP_NAME, "Userpassword", Globals.userPassword);
+                RegistryTools.SaveSecret(Globals.APP_NAME, "Userpassword", Globals.userPassword);
             }
             else
             {

@@ -118,7 +118,7 @@ namespace PeldeTor.Global
 
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userID", Globals.userID);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userEmail", Globals.userEmail);
-                        RegistryTools.SaveSetting(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
+                        RegistryTools.SaveSecret(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userToken", Globals.userToken);
 
                         GetActiveiAccount(Globals.userID + "", Globals.userToken);
@@ -169,7 +169,7 @@ namespace PeldeTor.Global
 
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userID", Globals.userID);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userEmail", Globals.userEmail);
-                        RegistryTools.SaveSetting(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
+                        RegistryTools.SaveSecret(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userToken", Globals.userToken);
 
                         GetActiveiAccount(Globals.userID + "", Globals.userToken);

@@ -47,7 +47,7 @@ namespace PeldeTor.Login
                 Globals.userID = (int)RegistryTools.GetSetting(Globals.APP_NAME, "userID", "");
                 Globals.userToken = token;
                 Globals.userEmail = (string)RegistryTools.GetSetting(Globals.APP_NAME, "userEmail", "");               
-                Globals.userEmailPassword = (string)RegistryTools.GetSetting(Globals.APP_NAME, "userEmailPassword", "");
+                Globals.userEmailPassword = RegistryTools.GetSecret(Globals.APP_NAME, "userEmailPassword");
 
                 txtUserName.Text = Globals.userEmail;
                 txtPassword.Text = Globals.userEmailPassword;

@@ -22,5 +22,20 @@ namespace VpnClient.Tests
             Assert.Equal(42, (int)RegistryTools.GetSetting(AppName, "userID", ""));
             Assert.Equal("", RegistryTools.GetSetting(AppName, "IRAN", ""));
         }
+
+        [Fact]
+        public void PasswordsAreNotSavedAsPlainTextAndOldPlainOnesStillRead()
+        {
+            Registry.CurrentUser.CreateSubKey("Software").Dispose();
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + AppName, false);
+
+            RegistryTools.SaveSecret(AppName, "userEmailPassword", "pass word");
+            Assert.IsType<byte[]>(RegistryTools.GetSetting(AppName, "userEmailPassword", ""));
+            Assert.DoesNotContain("pass word", System.Text.Encoding.UTF8.GetString((byte[])RegistryTools.GetSetting(AppName, "userEmailPassword", "")));
+            Assert.Equal("pass word", RegistryTools.GetSecret(AppName, "userEmailPassword"));
+
+            RegistryTools.SaveSetting(AppName, "userEmailPassword", "old plain");
+            Assert.Equal("old plain", RegistryTools.GetSecret(AppName, "userEmailPassword"));
+        }
     }
 }
