@@ -32,8 +32,8 @@ namespace PeldeTor
         {
             get
             {
-                // This resolves against the working directory, not the executable's folder.
-                return Directory.GetCurrentDirectory() + @"\VPN";
+                // The VPN folder beside the executable, whatever the working directory is.
+                return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VPN");
             }
         }
 
@@ -66,8 +66,8 @@ namespace PeldeTor
 
             if (!File.Exists(DocumentPath + @"\VpnConnection.pbk"))
             {
-                // The template phonebook comes from the VPN folder under the current working
-                // directory. File.Copy throws if it is not there.
+                // The template phonebook comes from the VPN folder beside the executable.
+                // File.Copy throws if it is not there.
                 File.Copy(FolderPath + @"\VpnConnection.pbk", DocumentPath + @"\VpnConnection.pbk");
             }
 
