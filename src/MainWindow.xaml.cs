@@ -222,9 +222,9 @@ namespace PeldeTor
 
         private void dispatcherTimerTick(object sender, EventArgs e)
         {
-            // The hh format shows only the hours part, so 25 hours displays as 01.
+            // The hours are the total hours, so 25 hours displays as 25 and not as 01.
             TimeSpan t = TimeSpan.FromMinutes(stopWatch.Elapsed.TotalMinutes);
-            TxtConnectedTime.Text = t.ToString(@"hh\:mm\:ss");
+            TxtConnectedTime.Text = ((int)t.TotalHours).ToString("00") + t.ToString(@"\:mm\:ss");
         }
 
         private void ConnectedCheckTimer_Tick(object sender, EventArgs e)
