@@ -67,13 +67,14 @@ namespace PeldeTor.Global
             string response;
             try
             {
-                HttpClient client = new HttpClient();
-                var values = new Dictionary<string, string>() { { "", "" } };
-                var content = new FormUrlEncodedContent(values);
+                using (HttpClient client = new HttpClient())
+                {
+                    var values = new Dictionary<string, string>() { { "", "" } };
+                    var content = new FormUrlEncodedContent(values);
 
-                var response1 = await client.PostAsync(apiUriString, content);
-
-                response = await response1.Content.ReadAsStringAsync();
+                    using (var response1 = await client.PostAsync(apiUriString, content))
+                        response = await response1.Content.ReadAsStringAsync();
+                }
             }
             catch (UriFormatException)
             {
