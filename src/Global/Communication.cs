@@ -186,14 +186,14 @@ namespace PeldeTor.Global
             }
             catch (Newtonsoft.Json.JsonReaderException e)
             {
-                Globals.LoginWindow.StopLoading();
+                Globals.RegisterWindow.Spinner.Visibility = Visibility.Hidden;
                 System.Console.WriteLine(e.Message);
                 MessageBox.Show(e.Message);
 
             }
             catch (Exception e)
             {
-                Globals.LoginWindow.StopLoading();
+                Globals.RegisterWindow.Spinner.Visibility = Visibility.Hidden;
                 System.Console.WriteLine(e.Message);
                 MessageBox.Show(e.Message);
             }
