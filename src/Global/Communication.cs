@@ -340,6 +340,7 @@ namespace PeldeTor.Global
         {
             Globals.FreeLocations.Clear();
             Globals.VIPLocations.Clear();
+            Locations.Clear();
 
             try
             {
@@ -379,6 +380,8 @@ namespace PeldeTor.Global
 								FlagURL = countryFlag,
                                 ImageData = new BitmapImage(new Uri(countryFlag))
 							};
+
+                            Locations.Add(data);
 
                             if (type.Equals("free"))
                             {
