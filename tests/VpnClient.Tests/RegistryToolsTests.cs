@@ -30,8 +30,8 @@ namespace VpnClient.Tests
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + AppName, false);
 
             RegistryTools.SaveSecret(AppName, "userEmailPassword", "pass word");
-            Assert.IsType<byte[]>(RegistryTools.GetSetting(AppName, "userEmailPassword", ""));
-            Assert.DoesNotContain("pass word", System.Text.Encoding.UTF8.GetString((byte[])RegistryTools.GetSetting(AppName, "userEmailPassword", "")));
+            byte[] saved = Assert.IsType<byte[]>(RegistryTools.GetSetting(AppName, "userEmailPassword", ""));
+            Assert.DoesNotContain("pass word", System.Text.Encoding.UTF8.GetString(saved));
             Assert.Equal("pass word", RegistryTools.GetSecret(AppName, "userEmailPassword"));
 
             RegistryTools.SaveSetting(AppName, "userEmailPassword", "old plain");
