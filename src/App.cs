@@ -11,7 +11,7 @@ namespace PeldeTor
         {
             if (Globals.IsConnect)
             { 
-                Globals.MainWindow.DiscconectToVPN();
+                Globals.MainWindow.DisconnectVPN();
                 // Gives the disconnect command a second before the process exits.
                 System.Threading.Thread.Sleep(1000);
             }

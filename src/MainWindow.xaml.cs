@@ -292,7 +292,7 @@ namespace PeldeTor
             btnDisconnect.Visibility = Visibility.Hidden;
         }
 
-        public void DiscconectToVPN()
+        public void DisconnectVPN()
         {
             File.WriteAllText(DocumentPath + @"\VpnDisconnect.bat", "rasdial /d");
 

@@ -122,7 +122,7 @@ namespace PeldeTor.Global
                         RegistryTools.SaveSecret(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userToken", Globals.userToken);
 
-                        GetActiveiAccount(Globals.userID + "", Globals.userToken);
+                        GetActiveAccount(Globals.userID + "", Globals.userToken);
 
                     }
                     else
@@ -173,7 +173,7 @@ namespace PeldeTor.Global
                         RegistryTools.SaveSecret(Globals.APP_NAME, "userEmailPassword", Globals.userEmailPassword);
                         RegistryTools.SaveSetting(Globals.APP_NAME, "userToken", Globals.userToken);
 
-                        GetActiveiAccount(Globals.userID + "", Globals.userToken);
+                        GetActiveAccount(Globals.userID + "", Globals.userToken);
                     }
                     else
                     {
@@ -216,7 +216,7 @@ namespace PeldeTor.Global
 
                     if (status)
                     {
-                        GetActiveiAccount(userId, token);
+                        GetActiveAccount(userId, token);
                     }
                     else
                     {
@@ -241,7 +241,7 @@ namespace PeldeTor.Global
             }
         }
 
-        public static async void GetActiveiAccount(string userId, string token)
+        public static async void GetActiveAccount(string userId, string token)
         {
             try
             {
