@@ -5,7 +5,7 @@ namespace PeldeTor
 {
     public partial class App
     {
-        private static System.Threading.Mutex m;
+        private static System.Threading.Mutex instanceMutex;
 
         protected override void OnExit(ExitEventArgs e)
         {
@@ -24,12 +24,12 @@ namespace PeldeTor
         {
             base.OnStartup(e);
 
-            bool mustCreateMutex;
+            bool createdNew;
 
             // The named mutex is taken at startup. A second copy finds it already exists and shuts
             // down, so only one instance runs.
-            m = new System.Threading.Mutex(true, Globals.APP_NAME, out mustCreateMutex);
-            if (!mustCreateMutex)
+            instanceMutex = new System.Threading.Mutex(true, Globals.APP_NAME, out createdNew);
+            if (!createdNew)
             {
                 Application.Current.Shutdown();
             }

@@ -72,8 +72,8 @@ namespace PeldeTor.Global
                     var values = new Dictionary<string, string>() { { "", "" } };
                     var content = new FormUrlEncodedContent(values);
 
-                    using (var response1 = await client.PostAsync(apiUriString, content))
-                        response = await response1.Content.ReadAsStringAsync();
+                    using (var httpResponse = await client.PostAsync(apiUriString, content))
+                        response = await httpResponse.Content.ReadAsStringAsync();
                 }
             }
             catch (UriFormatException)
@@ -263,10 +263,10 @@ namespace PeldeTor.Global
                         }
                         else
                         {
-                            dynamic tokenObj = response["list_services"].ToObject<Newtonsoft.Json.Linq.JObject>();
+                            dynamic servicesObj = response["list_services"].ToObject<Newtonsoft.Json.Linq.JObject>();
 
-                            Globals.userName = tokenObj["username"].ToObject<string>();
-                            Globals.userPassword = tokenObj["password"].ToObject<string>();
+                            Globals.userName = servicesObj["username"].ToObject<string>();
+                            Globals.userPassword = servicesObj["password"].ToObject<string>();
 
                             GetAllLocation();
                         }
@@ -420,11 +420,11 @@ namespace PeldeTor.Global
         private static readonly List<LocationData> Locations = new List<LocationData>();
 
         public IReadOnlyList<LocationData> LocationsList { get => Locations; }
-        public static BitmapImage GetFlag(string v)
+        public static BitmapImage GetFlag(string flagURL)
         {
-            foreach (var m in Locations)
+            foreach (var location in Locations)
             {
-                if (m.FlagURL == v) return m.ImageData.Clone();
+                if (location.FlagURL == flagURL) return location.ImageData.Clone();
             }
             return null;
         }
