@@ -86,12 +86,12 @@ namespace PeldeTor
                 // FreeLocations must not be empty.
                 LocationData item = Globals.FreeLocations[0];
 
-                imgFlag.Source = (ImageSource)item.ImageData;
+                imgFlag.Source = item.ImageData;
                 txtLocationName.Text = item.LocationName;
             }
             else
             {
-                imgFlag.Source = (ImageSource)Globals.SelectedLocation.ImageData;
+                imgFlag.Source = Globals.SelectedLocation.ImageData;
                 txtLocationName.Text = Globals.SelectedLocation.LocationName;
             }
         }
@@ -255,7 +255,7 @@ namespace PeldeTor
             {
                 // Gives up on the 21st tick without a connection, which is about 21 times
                 // VPNConnectCheckIntervalSec.
-                if (count > 20)
+                if (count > Globals.VPN_CONNECT_LIMIT_TIME)
                 {
                     ConnectedCheckTimer.Stop();
                     count = 0;
@@ -273,12 +273,7 @@ namespace PeldeTor
         {
             File.WriteAllText(DocumentPath + @"\VpnDisconnect.bat", "rasdial /d");
 
-            var proc = new System.Diagnostics.Process()
-            {
-                StartInfo = { FileName = DocumentPath + @"\VpnDisconnect.bat", WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal }
-            };
-
-            RunCommand(proc.StartInfo.FileName);
+            RunCommand(DocumentPath + @"\VpnDisconnect.bat");
             // Disconnect is only visible after a connection was seen, and that is when timer is
             // created.
             timer.Stop();
@@ -296,12 +291,7 @@ namespace PeldeTor
         {
             File.WriteAllText(DocumentPath + @"\VpnDisconnect.bat", "rasdial /d");
 
-            var proc = new System.Diagnostics.Process()
-            {
-                StartInfo = { FileName = DocumentPath + @"\VpnDisconnect.bat", WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal }
-            };
-
-            RunCommand(proc.StartInfo.FileName);
+            RunCommand(DocumentPath + @"\VpnDisconnect.bat");
         }
 
         /// <summary>
@@ -325,9 +315,7 @@ namespace PeldeTor
 
             process.Start();
 
-            string errors = "";
-
-            return errors;
+            return "";
         }
 
         private void GoToServer(object sender, RoutedEventArgs e)
